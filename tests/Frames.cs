@@ -27,11 +27,11 @@ static class Frames
 	}
 
 	// Steps frames while real transfers finish, until the condition holds.
-	public static void Until(Func<bool> condition, float deltaTime = 0.1f)
+	public static void Until(Func<bool> condition, float deltaTime = 0.02f)
 	{
 		for (int i = 0; i < 2000 && !condition(); i++)
 		{
-			Thread.Sleep(2);
+			Thread.Sleep(5);
 			Host.Step(deltaTime);
 		}
 		Assert.True(condition());
