@@ -44,7 +44,6 @@ namespace UnityEngine
 				AddComponent(t);
 		}
 
-		public bool activeSelf { get { return active; } }
 		public bool activeInHierarchy { get { return active && (transform.parent == null || transform.parent.gameObject.activeInHierarchy); } }
 
 		public void SetActive(bool value)
