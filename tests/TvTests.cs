@@ -18,15 +18,6 @@ public class TvTests
 	static string Shown(string name) { return Host.Find(name).GetComponent<Text>().text; }
 	static bool Visible(string name) { return Host.Find(name).activeInHierarchy; }
 
-	// Chooses a channel and lets its advert run out.
-	static MediaPlayer Watching(string channel)
-	{
-		var media = Scene();
-		Host.Press(channel);
-		Frames.Step(10, 0.5f);
-		return media;
-	}
-
 	[Fact]
 	public void ChoosingAChannelPlaysAnAdvertFirstThenTheChannelWithItsNameForASecond()
 	{
@@ -67,7 +58,9 @@ public class TvTests
 	[Fact]
 	public void EscapeClosesThePlayerAndTheSameChannelPlaysAgain()
 	{
-		var media = Watching("News");
+		var media = Scene();
+		Host.Press("News");
+		Frames.Step(10, 0.5f);
 		Host.PressKey(KeyCode.Escape);
 		Frames.Step(1);
 		Assert.Null(media.playing);

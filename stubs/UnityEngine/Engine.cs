@@ -64,7 +64,6 @@ namespace UnityEngine
 			Host.AwakePending();
 			return c;
 		}
-		public T AddComponent<T>() where T : Component { return (T)AddComponent(typeof(T)); }
 		public T GetComponent<T>() { return components.OfType<T>().FirstOrDefault(); }
 	}
 
@@ -72,7 +71,7 @@ namespace UnityEngine
 	{
 		public GameObject gameObject;
 		public Transform transform { get { return gameObject.transform; } }
-		public override string name { get { return gameObject.name; } set { gameObject.name = value; } }
+		public override string name { get { return gameObject.name; } }
 		public T GetComponent<T>() { return gameObject.GetComponent<T>(); }
 	}
 

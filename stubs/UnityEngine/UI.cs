@@ -69,7 +69,7 @@ namespace UnityEngine
 	/// <summary>There is no Java VM here: every call throws, as Unity's do off Android.</summary>
 	public class AndroidJavaObject : IDisposable
 	{
-		protected static Exception NoVm() { return new PlatformNotSupportedException("No Java VM on this platform"); }
+		static Exception NoVm() { return AndroidJNI.NoVm(); }
 
 		public AndroidJavaObject(string className, params object[] args) { throw NoVm(); }
 		public T Call<T>(string method, params object[] args) { throw NoVm(); }
@@ -89,7 +89,7 @@ namespace UnityEngine
 
 	public static class AndroidJNI
 	{
-		static Exception NoVm() { return new PlatformNotSupportedException("No Java VM on this platform"); }
+		internal static Exception NoVm() { return new PlatformNotSupportedException("No Java VM on this platform"); }
 
 		public static IntPtr FindClass(string name) { throw NoVm(); }
 		public static IntPtr GetMethodID(IntPtr clazz, string name, string sig) { throw NoVm(); }
