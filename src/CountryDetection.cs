@@ -187,12 +187,14 @@ public class CountryDetection : MonoBehaviour
 			if (maxWait < 1)
 			{
 				Debug.Log("LocationService timed out");
+				Input.location.Stop();
 				yield break;
 			}
 
 			if (Input.location.status == LocationServiceStatus.Failed)
 			{
 				Debug.Log("Unable to determine device location");
+				Input.location.Stop();
 				yield break;
 			}
 
@@ -209,7 +211,7 @@ public class CountryDetection : MonoBehaviour
 				// get countrycode from geonames.org
 				Debug.Log("lng: " + lng + ", lat: " + lat);
 
-				string url = "http://ws.geonames.org/countryCode?lat=" + Mathf.Clamp(lat,-90f,90f) + "&lng=" + Mathf.Clamp(lng,-180f,180f);
+				string url = "http://ws.geonames.org/countryCode?lat=" + Mathf.Clamp(lat,-90f,90f).ToString(CultureInfo.InvariantCulture) + "&lng=" + Mathf.Clamp(lng,-180f,180f).ToString(CultureInfo.InvariantCulture);
 				if (geonamesUsername.Length > 0)
 					url += "&username=" + geonamesUsername;
 				Debug.Log(url);
@@ -237,6 +239,7 @@ public class CountryDetection : MonoBehaviour
 						if (countryCode == "<!") // we get this if something went wrong with the service/server
 						{
 							Debug.Log(www.text);
+							countryCode = "XX";
 						}
 					}
 					else countryCode = "XX";
@@ -267,30 +270,39 @@ public class CountryDetection : MonoBehaviour
 
 		if (www.isDone && www.error == null && www.text != null)
 		{
-			// Assumes the reply holds "countryCode" followed by exactly three characters before
-			// the value, so the value starts 11 + 3 characters after the key. Only two characters
-			// are read.
-			countryCode = www.text.Substring(www.text.IndexOf("countryCode") + 11 + 3, 2);
-			Debug.Log("CountryCode from IP: "+countryCode);
+			try
+			{
+				// Assumes the reply holds "countryCode" followed by exactly three characters before
+				// the value, so the value starts 11 + 3 characters after the key. Only two characters
+				// are read.
+				countryCode = www.text.Substring(www.text.IndexOf("countryCode") + 11 + 3, 2);
+				Debug.Log("CountryCode from IP: "+countryCode);
 
-			// n1 skips "longitude" (9 characters) and three more. n2 stops one character before
-			// the next comma, which drops the closing quote. For example, "longitude":"-0.12",
-			// gives -0.12.
-			int n1 = www.text.IndexOf("longitude") + 9 + 3;
-			int n2 = www.text.IndexOf(',', n1) - 1;
+				// n1 skips "longitude" (9 characters) and three more. n2 stops one character before
+				// the next comma, which drops the closing quote. For example, "longitude":"-0.12",
+				// gives -0.12.
+				int n1 = www.text.IndexOf("longitude") + 9 + 3;
+				int n2 = www.text.IndexOf(',', n1) - 1;
 
-			// The invariant culture means a '.' decimal point parses the same whatever the device
-			// locale is. If parsing fails, the value becomes 0, which the globe treats as no
-			// position.
-			if (!float.TryParse(www.text.Substring(n1, n2 - n1), NumberStyles.Any, CultureInfo.InvariantCulture, out lng))
-				lng = 0;
+				// The invariant culture means a '.' decimal point parses the same whatever the device
+				// locale is. If parsing fails, the value becomes 0, which the globe treats as no
+				// position.
+				if (!float.TryParse(www.text.Substring(n1, n2 - n1), NumberStyles.Any, CultureInfo.InvariantCulture, out lng))
+					lng = 0;
 
-			n1 = www.text.IndexOf("latitude") + 8 + 3;
-			n2 = www.text.IndexOf(',', n1) - 1;
-			string lat_ = www.text.Substring(n1, n2 - n1);
+				n1 = www.text.IndexOf("latitude") + 8 + 3;
+				n2 = www.text.IndexOf(',', n1) - 1;
+				string lat_ = www.text.Substring(n1, n2 - n1);
 
-			if (!float.TryParse(lat_, NumberStyles.Any, CultureInfo.InvariantCulture, out lat))
-				lat = 0;
+				if (!float.TryParse(lat_, NumberStyles.Any, CultureInfo.InvariantCulture, out lat))
+					lat = 0;
+			}
+			catch (ArgumentOutOfRangeException)
+			{
+				// A reply without these keys or commas, such as an error or portal page, gives no
+				// country.
+				countryCode = "XX";
+			}
 		}
 		else
 		{

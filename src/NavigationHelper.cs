@@ -18,10 +18,12 @@ public class NavigationHelper : MonoBehaviour
 	Text debugDisplaySelectedObject = null;
 
 	/// <summary>
-	/// Builds "Root/Child/Leaf" recursively; obj must not be null.
+	/// Builds "Root/Child/Leaf" recursively; a missing object gives "null".
 	/// </summary>
 	string getObjectPath(GameObject obj)
 	{
+		if (!obj)
+			return "null";
 		if (!!obj.transform.parent)
 			return getObjectPath(obj.transform.parent.gameObject) + "/" + obj.name;
 		return obj.name;
@@ -48,7 +50,7 @@ public class NavigationHelper : MonoBehaviour
 			}
 		}
 
-		if (!!debugDisplay && debugDisplay.isActiveAndEnabled)
+		if (!!debugDisplay && debugDisplay.isActiveAndEnabled && !!ev)
 		{
 			var txt = string.Format("ev: {0}\nnavigationEnabled: {1}\ninput module: {2}\ncurrentObject: {3}\nlastObject: {4}",
 				ev.name,
@@ -68,7 +70,7 @@ public class NavigationHelper : MonoBehaviour
 			debugDisplay2.text = txt;
 		}
 
-		if (!!debugDisplaySelectedObject)
+		if (!!debugDisplaySelectedObject && !!ev)
 		{
 			if (ev.currentSelectedGameObject == null)
 				debugDisplaySelectedObject.text = "null";

@@ -672,7 +672,7 @@ public class SelfUpdate : MonoBehaviour
         }
         else
         {
-            mostRecentVersion = result.str;
+            mostRecentVersion = result.str.Trim();
             updatesAvailable = (mostRecentVersion != this.currentVersion);
         }
 

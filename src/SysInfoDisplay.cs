@@ -47,14 +47,14 @@ public class SysInfoDisplay : MonoBehaviour
 				return mac;
 		}
 
-		// Returns the first interface whose address is neither empty nor "00000000", in the order
+		// Returns the first interface whose address is neither empty nor all zeros, in the order
 		// the system lists them. Returns "" when none qualifies.
 		var networks = System.Net.NetworkInformation.NetworkInterface.GetAllNetworkInterfaces();
 		foreach (var network in networks)
 		{
 			var pa = network.GetPhysicalAddress();
 			string macString = pa.ToString();
-			if (macString != "" && macString != "00000000")
+			if (macString.Trim('0') != "")
 			{
 				return macString;
 			}

@@ -1,4 +1,10 @@
 using System;
+using System.Globalization;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Threading;
 using UnityEngine;
 using Xunit;
 
@@ -16,8 +22,8 @@ public class CountryTests
 	static CountryDetection Start(bool useGeoServices, Action device = null)
 	{
 		Host.Reset();
-		device?.Invoke();
 		Environment.SetEnvironmentVariable("http_proxy", useGeoServices ? "http://127.0.0.1:" + geoServices.port : null);
+		device?.Invoke();
 		Scenes.Country();
 		Host.StartLoop();
 		return (CountryDetection)UnityEngine.Object.FindObjectOfType(typeof(CountryDetection));
@@ -60,12 +66,43 @@ public class CountryTests
 	}
 
 	[Fact]
-	public void LocatesByGpsBeforeIp()
+	public void LocatesByGpsBeforeIpOnADeviceWithADecimalComma()
 	{
 		Frames.NewScene();
-		var detection = Start(true, () => Host.SetLocation(48.85f, 2.35f));
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try
+		{
+			var detection = Start(true, () => Host.SetLocation(48.85f, 2.35f));
+			Frames.Until(() => detection.done);
+			Assert.Equal(("FR", "France", "Europe"), (detection.countryCode, detection.countryName, detection.continentName));
+		}
+		finally { CultureInfo.CurrentCulture = CultureInfo.InvariantCulture; }
+	}
+
+	[Fact]
+	public void ErrorPagesFromBothServicesEndInTheFallbackFlag()
+	{
+		var portal = new TcpListener(IPAddress.Loopback, 0);
+		portal.Start();
+		new Thread(() =>
+		{
+			while (true) using (var client = portal.AcceptTcpClient())
+			{
+				var reader = new StreamReader(client.GetStream());
+				while (reader.ReadLine() != "") { }
+				var page = "<!DOCTYPE html><html><body>Sign in to use this network</body></html>";
+				client.GetStream().Write(Encoding.ASCII.GetBytes("HTTP/1.1 200 OK\r\nContent-Length: " + page.Length + "\r\nConnection: close\r\n\r\n" + page));
+			}
+		}) { IsBackground = true }.Start();
+
+		Frames.NewScene();
+		var detection = Start(false, () =>
+		{
+			Host.SetLocation(48.85f, 2.35f);
+			Environment.SetEnvironmentVariable("http_proxy", "http://" + portal.LocalEndpoint);
+		});
 		Frames.Until(() => detection.done);
-		Assert.Equal(("FR", "France", "Europe"), (detection.countryCode, detection.countryName, detection.continentName));
+		Assert.Equal(("XX", "Could not determine Location", false), (detection.flagTexture.name, detection.statusMessage, detection.success));
 	}
 
 	[Fact]

@@ -7,13 +7,14 @@ using Xunit;
 
 public class UpdateTests
 {
-	// An update server folder offering version 2.0, and the TV scene updating from it.
+	// An update server folder offering version 2.0 (a text file with a line end), and the TV scene
+	// updating from it.
 	static SelfUpdate Scene(out string folder, params string[] moreServers)
 	{
 		string data = Frames.NewScene();
 		folder = Path.Combine(data, "server");
 		Directory.CreateDirectory(Path.Combine(folder, "default", "2.0"));
-		File.WriteAllText(Path.Combine(folder, "default", "version.txt"), "2.0");
+		File.WriteAllText(Path.Combine(folder, "default", "version.txt"), "2.0\n");
 		File.WriteAllText(Path.Combine(folder, "default", "2.0", "BlankApp.zip"), "package");
 		Application.temporaryCachePath = Path.Combine(data, "downloads");
 		Directory.CreateDirectory(Application.temporaryCachePath);
@@ -39,7 +40,7 @@ public class UpdateTests
 		Assert.Equal("Most recent version: 2.0", Shown("UpdateStatus"));
 		Assert.True(Visible("UpdateControls"));
 
-		File.WriteAllText(Path.Combine(folder, "default", "version.txt"), Application.version);
+		File.WriteAllText(Path.Combine(folder, "default", "version.txt"), Application.version + "\n");
 		Host.Press("Check");
 		Frames.Until(() => !updater.coroutinesActive);
 		Assert.False(Visible("UpdateControls"));
