@@ -69,6 +69,7 @@ public class CountryTests
 	public void LocatesByGpsBeforeIpOnADeviceWithADecimalComma()
 	{
 		Frames.NewScene();
+		var culture = CultureInfo.CurrentCulture;
 		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
 		try
 		{
@@ -76,7 +77,7 @@ public class CountryTests
 			Frames.Until(() => detection.done);
 			Assert.Equal(("FR", "France", "Europe"), (detection.countryCode, detection.countryName, detection.continentName));
 		}
-		finally { CultureInfo.CurrentCulture = CultureInfo.InvariantCulture; }
+		finally { CultureInfo.CurrentCulture = culture; }
 	}
 
 	[Fact]
