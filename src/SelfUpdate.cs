@@ -497,8 +497,6 @@ public class SelfUpdate : MonoBehaviour
         result.str = "";
         result.log = "";
 
-        result.str = "";
-
         for (var i = 0; i < servers.Length; i++)
         {
             var addr = servers[i];
@@ -742,8 +740,6 @@ public class SelfUpdate : MonoBehaviour
         // first, check updates
         setUpdateStatus("Checking new version...");
 
-        var versionHolder = new SelfUpdate.ServerTextRequestResult();
-
         yield return updateCheckCore();
 
         // in no updates are available, exit now
@@ -770,7 +766,7 @@ public class SelfUpdate : MonoBehaviour
         // if updater is required to open an URL in a browser, do not proceed with update!
         if (onlyOpenUpdatesInBrowser)
         {
-            setUpdateStatus(string.Format("Opening installation file in a browser"));
+            setUpdateStatus("Opening installation file in a browser");
 
             string remoteUrl = getServerFilePath(servers[0], fileName, actualVer);
 
@@ -781,7 +777,6 @@ public class SelfUpdate : MonoBehaviour
 
         // construct plaform-dependent file name
         var relFilePath = string.Format("{0}/{1}", actualVer, fileName);
-        var currVer = this.currentVersion;
 
         var holder = new ServerByteRequestResult();
 
