@@ -237,17 +237,17 @@ public class SelfUpdate : MonoBehaviour
 
         try
         {
-            var fnGetCacheDir = AndroidJNI.FindClass("android/content/ContextWrapper");
-            var fnGetCacheDirID = AndroidJNIHelper.GetMethodID(fnGetCacheDir, "getCacheDir", "()Ljava/io/File;");
+            var contextWrapperClass = AndroidJNI.FindClass("android/content/ContextWrapper");
+            var fnGetCacheDir = AndroidJNIHelper.GetMethodID(contextWrapperClass, "getCacheDir", "()Ljava/io/File;");
 
-            using (AndroidJavaClass ajc = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
+            using (AndroidJavaClass unityPlayer = new AndroidJavaClass("com.unity3d.player.UnityPlayer"))
             {
-                using (AndroidJavaObject aca = ajc.GetStatic<AndroidJavaObject>("currentActivity"))
+                using (AndroidJavaObject currentActivity = unityPlayer.GetStatic<AndroidJavaObject>("currentActivity"))
                 {
-                    IntPtr fileObjRawPtr = AndroidJNI.CallObjectMethod(aca.GetRawObject(), fnGetCacheDirID, new jvalue[0]);
+                    IntPtr fileObjRawPtr = AndroidJNI.CallObjectMethod(currentActivity.GetRawObject(), fnGetCacheDir, new jvalue[0]);
 
-                    var fnFile = AndroidJNI.FindClass("java/io/File");
-                    var fnGetAbsolutePath = AndroidJNIHelper.GetMethodID(fnFile, "getAbsolutePath", "()Ljava/lang/String;");
+                    var fileClass = AndroidJNI.FindClass("java/io/File");
+                    var fnGetAbsolutePath = AndroidJNIHelper.GetMethodID(fileClass, "getAbsolutePath", "()Ljava/lang/String;");
 
                     string cacheDirStr = AndroidJNI.CallStringMethod(fileObjRawPtr, fnGetAbsolutePath, new jvalue[0]);
 
@@ -272,19 +272,19 @@ public class SelfUpdate : MonoBehaviour
 
         try
         {
-            IntPtr fnFindClass = AndroidJNI.FindClass("android/os/Environment");
-            IntPtr fnGetStaticField = AndroidJNI.GetStaticFieldID(fnFindClass, "DIRECTORY_DOWNLOADS", "Ljava/lang/String;");
+            IntPtr environmentClass = AndroidJNI.FindClass("android/os/Environment");
+            IntPtr downloadsFieldID = AndroidJNI.GetStaticFieldID(environmentClass, "DIRECTORY_DOWNLOADS", "Ljava/lang/String;");
 
-            string dirType = AndroidJNI.GetStaticStringField(fnFindClass, fnGetStaticField);
+            string dirType = AndroidJNI.GetStaticStringField(environmentClass, downloadsFieldID);
 
-            IntPtr fnGetExtDir = AndroidJNI.GetStaticMethodID(fnFindClass, "getExternalStoragePublicDirectory", "(Ljava/lang/String;)Ljava/io/File;");
+            IntPtr fnGetExtDir = AndroidJNI.GetStaticMethodID(environmentClass, "getExternalStoragePublicDirectory", "(Ljava/lang/String;)Ljava/io/File;");
             jvalue[] parameters = new jvalue[1];
             parameters[0].l = AndroidJNI.NewStringUTF(dirType);
 
-            IntPtr fileObjRawPtr = AndroidJNI.CallStaticObjectMethod(fnFindClass, fnGetExtDir, parameters);
+            IntPtr fileObjRawPtr = AndroidJNI.CallStaticObjectMethod(environmentClass, fnGetExtDir, parameters);
 
-            var fnFile = AndroidJNI.FindClass("java/io/File");
-            var fnGetAbsolutePath = AndroidJNI.GetMethodID(fnFile, "getAbsolutePath", "()Ljava/lang/String;");
+            var fileClass = AndroidJNI.FindClass("java/io/File");
+            var fnGetAbsolutePath = AndroidJNI.GetMethodID(fileClass, "getAbsolutePath", "()Ljava/lang/String;");
 
             downloadDir = AndroidJNI.CallStringMethod(fileObjRawPtr, fnGetAbsolutePath, new jvalue[0]);
         }
@@ -302,11 +302,11 @@ public class SelfUpdate : MonoBehaviour
 
         try
         {
-            IntPtr fnFindClass = AndroidJNI.FindClass("android/os/Environment");
-            IntPtr fnGetExtDir = AndroidJNI.GetStaticMethodID(fnFindClass, "getExternalStorageDirectory", "()Ljava/io/File;");
-            IntPtr fileObjRawPtr = AndroidJNI.CallStaticObjectMethod(fnFindClass, fnGetExtDir, new jvalue[0]);
-            var fnFile = AndroidJNI.FindClass("java/io/File");
-            var fnGetAbsolutePath = AndroidJNI.GetMethodID(fnFile, "getAbsolutePath", "()Ljava/lang/String;");
+            IntPtr environmentClass = AndroidJNI.FindClass("android/os/Environment");
+            IntPtr fnGetExtDir = AndroidJNI.GetStaticMethodID(environmentClass, "getExternalStorageDirectory", "()Ljava/io/File;");
+            IntPtr fileObjRawPtr = AndroidJNI.CallStaticObjectMethod(environmentClass, fnGetExtDir, new jvalue[0]);
+            var fileClass = AndroidJNI.FindClass("java/io/File");
+            var fnGetAbsolutePath = AndroidJNI.GetMethodID(fileClass, "getAbsolutePath", "()Ljava/lang/String;");
 
             downloadDir = AndroidJNI.CallStringMethod(fileObjRawPtr, fnGetAbsolutePath, new jvalue[0]);
         }
@@ -598,7 +598,7 @@ public class SelfUpdate : MonoBehaviour
     /// <returns></returns>
     IEnumerator updateCheckCoroutine()
     {
-        using (var coroutesGuard = new CoroutineGuard(this))
+        using (var coroutineGuard = new CoroutineGuard(this))
         {
             yield return updateCheckCore();
         }
@@ -854,7 +854,7 @@ public class SelfUpdate : MonoBehaviour
     /// <returns></returns>
     public IEnumerator updateDownloadCoroutine()
     {
-        using (var coroutesGuard = new CoroutineGuard(this))
+        using (var coroutineGuard = new CoroutineGuard(this))
         {
             yield return updateDownloadCore(false);
         }
@@ -862,7 +862,7 @@ public class SelfUpdate : MonoBehaviour
 
     public IEnumerator uiUpdateCoroutine()
     {
-        using (var coroutesGuard = new CoroutineGuard(this))
+        using (var coroutineGuard = new CoroutineGuard(this))
         {
             yield return updateDownloadCore(true);
         }
