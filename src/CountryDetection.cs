@@ -292,9 +292,8 @@ public class CountryDetection : MonoBehaviour
 
 				n1 = www.text.IndexOf("latitude") + 8 + 3;
 				n2 = www.text.IndexOf(',', n1) - 1;
-				string lat_ = www.text.Substring(n1, n2 - n1);
 
-				if (!float.TryParse(lat_, NumberStyles.Any, CultureInfo.InvariantCulture, out lat))
+				if (!float.TryParse(www.text.Substring(n1, n2 - n1), NumberStyles.Any, CultureInfo.InvariantCulture, out lat))
 					lat = 0;
 			}
 			catch (ArgumentOutOfRangeException)

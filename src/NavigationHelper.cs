@@ -52,22 +52,18 @@ public class NavigationHelper : MonoBehaviour
 
 		if (!!debugDisplay && debugDisplay.isActiveAndEnabled && !!ev)
 		{
-			var txt = string.Format("ev: {0}\nnavigationEnabled: {1}\ninput module: {2}\ncurrentObject: {3}\nlastObject: {4}",
+			debugDisplay.text = string.Format("ev: {0}\nnavigationEnabled: {1}\ninput module: {2}\ncurrentObject: {3}\nlastObject: {4}",
 				ev.name,
 				ev.sendNavigationEvents,
 				!ev.currentInputModule ? "none" : ev.currentInputModule.name,
 				getObjectPath(ev.currentSelectedGameObject),
 				getObjectPath(lastSelectedObject)
 			);
-			debugDisplay.text = txt;
 		}
 
 		if (!!debugDisplay2 && debugDisplay2.isActiveAndEnabled)
 		{
-			var txt = string.Format("{0}", ev);
-			string[] sl = txt.Split('\n');
-			txt = string.Join("; ", sl);
-			debugDisplay2.text = txt;
+			debugDisplay2.text = string.Join("; ", string.Format("{0}", ev).Split('\n'));
 		}
 
 		if (!!debugDisplaySelectedObject && !!ev)

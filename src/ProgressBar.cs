@@ -18,8 +18,7 @@ public class ProgressBar : MonoBehaviour
 		if (!controlledRect)
 			return;
 
-		var prg = new Vector2(progressPercent / 100.0f, 1.0f);
-		controlledRect.anchorMax = prg;
+		controlledRect.anchorMax = new Vector2(progressPercent / 100.0f, 1.0f);
 		controlledRect.anchorMin = Vector2.zero;
 		controlledRect.offsetMin = Vector2.zero;
 		controlledRect.offsetMax = Vector2.zero;

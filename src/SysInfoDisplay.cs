@@ -19,15 +19,13 @@ public class SysInfoDisplay : MonoBehaviour
 	{
 		try
 		{
-			string retVal = "";
 			AndroidJavaObject wifiManager = null;
 			using(AndroidJavaObject activity = new AndroidJavaClass("com.unity3d.player.UnityPlayer").GetStatic<AndroidJavaObject>("currentActivity"))
 			{
 				wifiManager = activity.Call<AndroidJavaObject>("getSystemService", "wifi");
 			}
 			AndroidJavaObject info = wifiManager.Call<AndroidJavaObject>("getConnectionInfo");
-			retVal = info.Call<string>("getMacAddress");
-			return retVal;
+			return info.Call<string>("getMacAddress");
 		}
 		catch (Exception e)
 		{
@@ -52,8 +50,7 @@ public class SysInfoDisplay : MonoBehaviour
 		var networks = System.Net.NetworkInformation.NetworkInterface.GetAllNetworkInterfaces();
 		foreach (var network in networks)
 		{
-			var pa = network.GetPhysicalAddress();
-			string macString = pa.ToString();
+			string macString = network.GetPhysicalAddress().ToString();
 			if (macString.Trim('0') != "")
 			{
 				return macString;
@@ -106,7 +103,7 @@ public class SysInfoDisplay : MonoBehaviour
 			Int64 cpuUsed = deltaUser + deltaNice + deltaSystem;
 			// For example, deltas of user 30, nice 0, system 20 and idle 150 give 50 * 100 / 200 =
 			// 25. With no change between calls, cpuAll is 0 and the float division gives NaN.
-			retVal = (float)cpuUsed * 100.0f / (float)cpuAll;
+			retVal = cpuUsed * 100.0f / cpuAll;
 		}
 		catch (Exception e)
 		{
