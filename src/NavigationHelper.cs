@@ -67,13 +67,6 @@ public class NavigationHelper : MonoBehaviour
 		}
 
 		if (!!debugDisplaySelectedObject && !!ev)
-		{
-			if (ev.currentSelectedGameObject == null)
-				debugDisplaySelectedObject.text = "null";
-			else
-			{
-				debugDisplaySelectedObject.text = getObjectPath(ev.currentSelectedGameObject);
-			}
-		}
+			debugDisplaySelectedObject.text = getObjectPath(ev.currentSelectedGameObject);
 	}
 }
